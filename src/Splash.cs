@@ -37,5 +37,7 @@ public class Splash : MonoBehaviour {
 	}
 	
 	public void DeletePrefs(GameObject obj){
+		PlayerPrefs.DeleteAll();
+		GameManager.Instance().LoadPrefs();
     }
 }
