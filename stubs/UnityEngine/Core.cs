@@ -612,7 +612,12 @@ namespace UnityEngine
 			MethodInfo m = Find(c.GetType(), name, arg != null);
 			if (m == null) return null;
 			try { return m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			catch (TargetInvocationException e) { Report(e.InnerException); return null; }
+		}
+		// As in Unity, a script's exception is logged and the frame goes on.
+		static void Report(Exception e)
+		{
+			EngineHost.Print("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
 		}
 
 		public static void Activate(Component c)
@@ -652,7 +657,10 @@ namespace UnityEngine
 		static void Advance(Coroutine r)
 		{
 			if (r.done) return;
-			if (!r.owner || !r.it.MoveNext()) { r.done = true; return; }
+			bool more = false;
+			try { more = r.owner && r.it.MoveNext(); }
+			catch (Exception e) { Report(e); }
+			if (!more) { r.done = true; return; }
 			object y = r.it.Current;
 			r.frame = frame;
 			if (y is WaitForSeconds w) { r.kind = 1; r.due = now + w.seconds; }
