@@ -9,7 +9,7 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
 	public class Object
 	{
@@ -18,7 +18,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool destroyed;
 		string objName = "";
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 		internal Object CloneShallow() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; o.destroyed = false; return o; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -35,20 +34,12 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj) Engine.destroyQueue.Add(new KeyValuePair<double, Object>(Engine.now + t, obj)); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go) go.transform.root.gameObject.keep = true;
 		}
 		public static Object Instantiate(Object original) { return Engine.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Engine.Clone(original);
-			Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-			if (t) { t.position = position; t.rotation = rotation; }
-			return copy;
-		}
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			T[] all = FindObjectsOfType<T>();
@@ -75,7 +66,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool register)
 		{
@@ -104,7 +94,6 @@ namespace UnityEngine
 			if (Engine.building > 0 || was == activeInHierarchy) return;
 			if (value) Engine.ActivateTree(this); else Engine.DeactivateTree(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
@@ -143,7 +132,6 @@ namespace UnityEngine
 
 		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options)
 		{
 			foreach (Component c in comps.ToArray())
@@ -170,7 +158,6 @@ namespace UnityEngine
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 
 	public class Component : Object
@@ -179,19 +166,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string method) { go.SendMessage(method); }
 		public void SendMessage(string method, object value) { go.SendMessage(method, value); }
-		public void SendMessage(string method, object value, SendMessageOptions options) { go.SendMessage(method, value, options); }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Renderer renderer { get { return go.renderer; } }
-		public Camera camera { get { return go.camera; } }
 		// Hooks for the engine's own component types: after the component is added or copied, and when destroyed.
 		internal virtual void OnAttached() { }
 		internal virtual void OnDetached() { }
@@ -243,18 +224,13 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in Engine.routines) if (c.owner == this && c.name == methodName) c.done = true;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Engine.StopRoutines(this); }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, due = Engine.now + time, repeat = repeatRate });
 		}
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.owner == this && i.name == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -275,7 +251,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 		public Vector3 position
 		{
 			get { return parentT == null ? localPos : parentT.TransformPoint(localPos); }
@@ -290,11 +265,9 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 		public Transform root { get { return parentT == null ? this : parentT.root; } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -323,7 +296,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -347,10 +319,6 @@ namespace UnityEngine
 			}
 		}
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-		public void Translate(Vector3 v) { position += rotation * v; }
-		public void Rotate(Vector3 euler) { localRot = localRot * Quaternion.Euler(euler); }
-		public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 
 	public static class Time
@@ -359,16 +327,13 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float fixedDeltaTime { get { return Engine.Step; } set { } }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return (int)Engine.frame; } }
 	}
 
 	public static class Application
 	{
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isPlaying { get { return true; } }
-		public static string loadedLevelName { get { return EngineHost.SceneName; } }
 		public static void LoadLevel(string name) { Engine.nextScene = name; }
-		public static void Quit() { EngineHost.Print("[app] quit"); }
 	}
 
 	public static class Resources
@@ -397,19 +362,12 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public TouchPhase phase;
 	}
 
 	public static class Input
@@ -418,7 +376,7 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 acceleration { get; set; }
 		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch(int index) { return new Touch { fingerId = index, position = touches[index], phase = TouchPhase.Stationary }; }
+		public static Touch GetTouch(int index) { return new Touch { position = touches[index] }; }
 		// Host side: the fingers now on the screen, in screen pixels.
 		public static void SetTouches(params Vector2[] screenPositions) { touches = screenPositions ?? new Vector2[0]; }
 	}
@@ -432,7 +390,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public static Camera main
 		{
 			get
@@ -456,21 +413,12 @@ namespace UnityEngine
 			return new Vector3(local.x / (2f * h * aspect) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z)); }
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			Vector3 v = WorldToViewportPoint(p);
-			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-		}
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Print("[log] " + message); }
-		public static void LogWarning(object message) { EngineHost.Print("[warning] " + message); }
-		public static void LogError(object message) { EngineHost.Print("[error] " + message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

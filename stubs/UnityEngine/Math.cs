@@ -14,23 +14,9 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new Vector2(0, 0);
 		public static Vector2 one => new Vector2(1, 1);
-		public static Vector2 up => new Vector2(0, 1);
-		public static Vector2 down => new Vector2(0, -1);
-		public static Vector2 left => new Vector2(-1, 0);
-		public static Vector2 right => new Vector2(1, 0);
 		public float sqrMagnitude => x * x + y * y;
-		public float magnitude => M.Sqrt(x * x + y * y);
-		public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
-		public void Normalize() { float m = magnitude; if (m > 1e-5f) { x /= m; y /= m; } else x = y = 0; }
-		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -46,7 +32,6 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 forward => new Vector3(0, 0, 1);
@@ -58,20 +43,13 @@ namespace UnityEngine
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => M.Sqrt(x * x + y * y + z * z);
 		public Vector3 normalized => Normalize(this);
-		public void Normalize() { this = Normalize(this); }
 		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-		public static Vector3 MoveTowards(Vector3 a, Vector3 b, float maxDelta) { var d = b - a; float m = d.magnitude; return m <= maxDelta || m == 0 ? b : a + d / m * maxDelta; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static float Angle(Vector3 a, Vector3 b) { float d = M.Sqrt(a.sqrMagnitude * b.sqrMagnitude); return d < 1e-15f ? 0 : M.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg; }
-		public static Vector3 Project(Vector3 v, Vector3 n) { float s = n.sqrMagnitude; return s < 1e-15f ? zero : n * (Dot(v, n) / s); }
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -88,8 +66,6 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
-		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 	}
 
 	// Unity's conventions: left-handed, y up, z forward; positive angles turn +z toward +x about y.
@@ -152,22 +128,6 @@ namespace UnityEngine
 		Quaternion Norm() { float m = M.Sqrt(x * x + y * y + z * z + w * w); return m < 1e-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m); }
 		public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n < 1e-20f ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		public static float Angle(Quaternion a, Quaternion b) { float d = M.Min(M.Abs(Dot(a, b)), 1); return d > 0.999999f ? 0 : M.Acos(d) * 2 * Mathf.Rad2Deg; }
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Norm();
-		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float d = Dot(a, b);
-			if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-			if (d > 0.9995f) return Lerp(a, b, t);
-			float th = M.Acos(d), s = M.Sin(th), ka = M.Sin((1 - t) * th) / s, kb = M.Sin(t * th) / s;
-			return new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb).Norm();
-		}
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 			a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
@@ -194,10 +154,6 @@ namespace UnityEngine
 		[UnscopedRef] ref float At(int r, int c) => ref (uint)r < 4 && (uint)c < 4 ? ref Unsafe.Add(ref m00, r * 4 + c) : ref Fail();
 		static ref float Fail() => throw new IndexOutOfRangeException();
 		public float this[int r, int c] { get => At(r, c); set => At(r, c) = value; }
-		public float this[int i] { get => At(i % 4, i / 4); set => At(i % 4, i / 4) = value; }
-		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
-		public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
-		public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
 		public static Matrix4x4 TRS(Vector3 t, Quaternion q, Vector3 s)
 		{
 			q.Rows(out var a, out var b, out var c);
@@ -218,13 +174,6 @@ namespace UnityEngine
 			m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w, m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
 			m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return MultiplyPoint3x4(p) / (w == 0 ? 1 : w);
-		}
-		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-			m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 		// Gauss-Jordan; a singular matrix gives zero.
 		public Matrix4x4 inverse
 		{
@@ -252,18 +201,14 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public const float PI = M.PI, Deg2Rad = M.PI / 180f, Rad2Deg = 180f / M.PI, Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
-		public static readonly float Epsilon = float.Epsilon;
+		public const float Deg2Rad = M.PI / 180f, Rad2Deg = 180f / M.PI, Infinity = float.PositiveInfinity;
 		internal static string F(float v, string f) => v.ToString(f, CultureInfo.InvariantCulture);
 		public static float Sin(float f) => M.Sin(f);
 		public static float Cos(float f) => M.Cos(f);
 		public static float Atan(float f) => M.Atan(f);
 		public static float Atan2(float y, float x) => M.Atan2(y, x);
-		public static float Sqrt(float f) => M.Sqrt(f);
 		public static float Pow(float f, float p) => M.Pow(f, p);
 		public static float Abs(float f) => M.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
-		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
@@ -271,19 +216,12 @@ namespace UnityEngine
 		// Halves round to even, as in Unity.
 		public static float Round(float f) => MathF.Round(f);
 		public static int RoundToInt(float f) => (int)MathF.Round(f);
-		public static float Floor(float f) => M.Floor(f);
-		public static int FloorToInt(float f) => (int)M.Floor(f);
-		public static float Ceil(float f) => M.Ceiling(f);
-		public static int CeilToInt(float f) => (int)M.Ceiling(f);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
 		public static float MoveTowards(float cur, float target, float maxDelta) => M.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
 		public static float Repeat(float t, float len) => Clamp(t - M.Floor(t / len) * len, 0, len);
-		public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360); return d > 180 ? d - 360 : d; }
-		public static bool Approximately(float a, float b) => M.Abs(b - a) < M.Max(1e-6f * M.Max(M.Abs(a), M.Abs(b)), float.Epsilon * 8);
 	}
 
 	public struct Color : IEquatable<Color>
@@ -293,18 +231,9 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1) { }
 		public static Color red => new Color(1, 0, 0);
 		public static Color green => new Color(0, 1, 0);
-		public static Color blue => new Color(0, 0, 1);
 		public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
 		public static Color magenta => new Color(1, 0, 1);
 		public static Color white => new Color(1, 1, 1);
-		public static Color black => new Color(0, 0, 0);
-		public static Color clear => new Color(0, 0, 0, 0);
-		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-		public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-		public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-		public static bool operator ==(Color x, Color y) => x.Equals(y);
-		public static bool operator !=(Color x, Color y) => !x.Equals(y);
 		public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
 		public override bool Equals(object o) => o is Color c && Equals(c);
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -315,14 +244,11 @@ namespace UnityEngine
 	public static class Random
 	{
 		static uint s0, s1, s2, s3;
-		static int _seed;
 		static Random() { InitState(0); }
 		public static void InitState(int seed)
 		{
-			_seed = seed;
 			s0 = (uint)seed; s1 = s0 * 1812433253u + 1; s2 = s1 * 1812433253u + 1; s3 = s2 * 1812433253u + 1;
 		}
-		public static int seed { get => _seed; set => InitState(value); }
 		static uint Next()
 		{
 			uint t = s0 ^ (s0 << 11);
@@ -338,26 +264,21 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
-	// Evaluate interpolates linearly between keys (tangents ignored) and clamps outside them.
+	// Evaluate interpolates linearly between keys and clamps outside them.
 	public class AnimationCurve
 	{
 		readonly List<Keyframe> k = new List<Keyframe>();
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public Keyframe[] keys { get => k.ToArray(); set { k.Clear(); if (value != null) foreach (var f in value) AddKey(f); } }
-		public int length => k.Count;
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe f)
+		public AnimationCurve(params Keyframe[] keys) { if (keys != null) foreach (var f in keys) AddKey(f); }
+		void AddKey(Keyframe f)
 		{
 			int i = 0;
 			while (i < k.Count && k[i].time < f.time) i++;
-			if (i < k.Count && k[i].time == f.time) return -1;
+			if (i < k.Count && k[i].time == f.time) return;
 			k.Insert(i, f);
-			return i;
 		}
 		public float Evaluate(float t)
 		{
@@ -370,7 +291,6 @@ namespace UnityEngine
 			Keyframe a = k[i - 1], b = k[i];
 			return a.value + (b.value - a.value) * (t - a.time) / (b.time - a.time);
 		}
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 	}
 
 	public struct LayerMask
@@ -381,7 +301,5 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int i) => new LayerMask { m = i };
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "CarLayer" };
 		public static int NameToLayer(string name) { int i = Array.IndexOf(names, name); return name == null ? -1 : i; }
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-		public static int GetMask(params string[] layers) { int r = 0; foreach (var s in layers) { int i = NameToLayer(s); if (i >= 0) r |= 1 << i; } return r; }
 	}
 }

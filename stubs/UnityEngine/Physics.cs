@@ -55,11 +55,11 @@ namespace UnityEngine
 	}
 
 	// Only the type: the stand-in never hits or touches a wheel collider.
-	public class WheelCollider : Collider { public float radius = 0.5f, suspensionDistance = 0.3f; }
+	public class WheelCollider : Collider { }
 
 	public class Collider2D : Component
 	{
-		public bool enabled = true, isTrigger;
+		public bool enabled = true;
 		internal static readonly List<Collider2D> all = new List<Collider2D>();
 		internal override void OnAttached() { if (!all.Contains(this)) all.Add(this); }
 		internal override void OnDetached() => all.Remove(this);
@@ -79,17 +79,12 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity, centerOfMass;
-		public float mass = 1, drag, angularDrag, maxAngularVelocity = 7;
-		public bool isKinematic, useGravity = true;
+		public Vector3 velocity, angularVelocity;
+		public float mass = 1, maxAngularVelocity = 7;
+		public bool isKinematic;
 		internal static readonly List<Rigidbody> all = new List<Rigidbody>();
 		internal override void OnAttached() { if (!all.Contains(this)) all.Add(this); }
 		internal override void OnDetached() => all.Remove(this);
-		public Vector3 position { get => transform.position; set => transform.position = value; }
-		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-		public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-		public void MovePosition(Vector3 p) => transform.position = p;
-		public void MoveRotation(Quaternion q) => transform.rotation = q;
 		Vector3 Change(Vector3 f, ForceMode m) => isKinematic ? Vector3.zero : m switch
 		{
 			ForceMode.Force => f * (Time.fixedDeltaTime / mass),
@@ -98,56 +93,40 @@ namespace UnityEngine
 			_ => f
 		};
 		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => velocity += Change(f, mode);
-		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
-		// Torque is scaled by mass alone (no inertia tensor).
-		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) => angularVelocity += Change(t, mode);
-		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(t), mode);
-		public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force) { AddForce(f, mode); AddTorque(Vector3.Cross(p - worldCenterOfMass, f), mode); }
-		public Vector3 GetPointVelocity(Vector3 p) => velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass);
 	}
 
 	public struct ContactPoint
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision
 	{
-		public Collider collider;
-		public Rigidbody rigidbody;
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
-		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider != null ? collider.gameObject : null;
-		public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
 		public Collider collider;
 		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-		public Transform transform { get { var r = rigidbody; return r != null ? r.transform : collider != null ? collider.transform : null; } }
 	}
 
 	public struct RaycastHit2D
 	{
-		public Vector2 point, normal;
-		public float distance;
 		public Collider2D collider;
 		public Transform transform => collider != null ? collider.transform : null;
-		public static implicit operator bool(RaycastHit2D h) => h.collider != null;
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, maxDistance, layerMask, out _);
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, direction, maxDistance, layerMask, out hitInfo);
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) => Cast(start, end - start, (end - start).magnitude, layerMask, out _);
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) => Cast(start, end - start, (end - start).magnitude, layerMask, out hitInfo);
 
 		// Nearest entry of the ray into a live box collider in the mask; a ray starting inside a box misses it.
@@ -164,7 +143,6 @@ namespace UnityEngine
 				Vector3 p = o - box.c;
 				float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 				int face = -1;
-				float sign = 0;
 				for (int i = 0; i < 3; i++)
 				{
 					Vector3 ax = box.Ax(i);
@@ -172,7 +150,7 @@ namespace UnityEngine
 					if (Mathf.Abs(dd) < 1e-9f) { if (po < -e || po > e) { tmax = -1; break; } continue; }
 					float t1 = (-e - po) / dd, t2 = (e - po) / dd;
 					if (t1 > t2) (t1, t2) = (t2, t1);
-					if (t1 > tmin) { tmin = t1; face = i; sign = dd > 0 ? -1 : 1; }
+					if (t1 > tmin) { tmin = t1; face = i; }
 					if (t2 < tmax) tmax = t2;
 					if (tmin > tmax) break;
 				}
@@ -180,13 +158,12 @@ namespace UnityEngine
 				hit.collider = b;
 				hit.distance = tmin;
 				hit.point = o + d * tmin;
-				hit.normal = box.Ax(face) * sign;
 			}
 			return hit.collider is object;
 		}
 
 		struct Body { public BoxCollider c; public Rigidbody rb; public Obb o; public float r; }
-		struct Touch { public int a, b; public bool enter; public Vector3 point, normal; }
+		struct Touch { public int a, b; public bool enter; public Vector3 point; }
 		static readonly List<Body> bodies = new List<Body>();
 		static readonly List<Touch> touches = new List<Touch>();
 		static readonly List<Rigidbody> moving = new List<Rigidbody>();
@@ -200,8 +177,6 @@ namespace UnityEngine
 			foreach (var rb in moving)
 			{
 				if (rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
-				if (rb.drag > 0) rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
-				if (rb.angularDrag > 0) rb.angularVelocity *= Mathf.Clamp01(1 - rb.angularDrag * dt);
 				if (rb.angularVelocity.magnitude > rb.maxAngularVelocity) rb.angularVelocity = rb.angularVelocity.normalized * rb.maxAngularVelocity;
 				var t = rb.transform;
 				if (rb.velocity != Vector3.zero) t.position += rb.velocity * dt;
@@ -220,40 +195,38 @@ namespace UnityEngine
 					Body A = bodies[i], B = bodies[j];
 					// As in Unity, a pair needs a moving (non-kinematic) rigidbody on one side.
 					if (ReferenceEquals(A.rb, B.rb) || !(A.rb is object && !A.rb.isKinematic || B.rb is object && !B.rb.isKinematic)) continue;
-					if ((A.o.c - B.o.c).sqrMagnitude > (A.r + B.r) * (A.r + B.r) || !Overlap(A.o, B.o, out var n)) continue;
+					if ((A.o.c - B.o.c).sqrMagnitude > (A.r + B.r) * (A.r + B.r) || !Overlap(A.o, B.o)) continue;
 					long key = A.c.id < B.c.id ? (long)A.c.id << 32 | (uint)B.c.id : (long)B.c.id << 32 | (uint)A.c.id;
 					cur.Add(key);
 					var p = (A.o.c + B.o.c) * 0.5f;
 					for (int k = 0; k < 4; k++) p = B.o.Clamp(A.o.Clamp(p));
-					touches.Add(new Touch { a = i, b = j, enter = !prev.Contains(key), point = p, normal = n });
+					touches.Add(new Touch { a = i, b = j, enter = !prev.Contains(key), point = p });
 				}
 			(prev, cur) = (cur, prev);
 			foreach (var t in touches)
 			{
 				Body A = bodies[t.a], B = bodies[t.b];
-				Send(A, B, t.enter, t.point, t.normal);
-				Send(B, A, t.enter, t.point, -t.normal);
+				Send(A, B, t.enter, t.point);
+				Send(B, A, t.enter, t.point);
 			}
 		}
 
-		static void Send(in Body me, in Body other, bool enter, Vector3 point, Vector3 normal)
+		static void Send(in Body me, in Body other, bool enter, Vector3 point)
 		{
 			if (me.rb == null || !me.rb.gameObject.activeInHierarchy) return;
 			var v = other.rb is object ? other.rb.velocity : Vector3.zero;
 			var col = new Collision
 			{
-				collider = other.c, rigidbody = other.rb, relativeVelocity = me.rb.velocity - v,
-				contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = me.c, otherCollider = other.c } }
+				relativeVelocity = me.rb.velocity - v,
+				contacts = new[] { new ContactPoint { point = point, thisCollider = me.c, otherCollider = other.c } }
 			};
 			me.rb.gameObject.SendMessage(enter ? "OnCollisionEnter" : "OnCollisionStay", col, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// Separating-axis test; n is the axis of least penetration, pointing from b towards a.
-		static bool Overlap(in Obb a, in Obb b, out Vector3 n)
+		// Separating-axis test.
+		static bool Overlap(in Obb a, in Obb b)
 		{
 			Vector3 t = b.c - a.c;
-			float best = float.MaxValue;
-			n = Vector3.up;
 			for (int i = 0; i < 15; i++)
 			{
 				Vector3 l;
@@ -268,52 +241,28 @@ namespace UnityEngine
 				}
 				float over = a.Proj(l) + b.Proj(l) - Mathf.Abs(Vector3.Dot(t, l));
 				if (over <= 1e-5f) return false;
-				if (over < best) { best = over; n = l; }
 			}
-			if (Vector3.Dot(n, t) > 0) n = -n;
 			return true;
 		}
 	}
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = Physics.DefaultRaycastLayers;
-		// A zero direction tests the point; of several rectangles under it the one with the smallest z (nearest a camera looking along +z) wins.
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		// Only the point test that the game makes (a zero direction); of several rectangles under the point the one
+		// with the smallest z (nearest a camera looking along +z) wins.
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
 		{
 			var hit = new RaycastHit2D();
-			float best = float.PositiveInfinity, bestZ = 0;
-			bool point = direction.sqrMagnitude < 1e-12f;
-			if (!point) direction = direction.normalized;
+			float bestZ = 0;
 			foreach (var c in Collider2D.all)
 			{
-				if (!(c is BoxCollider2D b) || !b.enabled || ((1 << b.gameObject.layer) & layerMask) == 0 || !b.gameObject.activeInHierarchy) continue;
+				if (!(c is BoxCollider2D b) || !b.enabled || ((1 << b.gameObject.layer) & Physics.DefaultRaycastLayers) == 0 || !b.gameObject.activeInHierarchy) continue;
 				b.Rect(out var ctr, out var h);
-				float t = 0;
-				if (point)
-				{
-					if (Mathf.Abs(origin.x - ctr.x) > h.x || Mathf.Abs(origin.y - ctr.y) > h.y) continue;
-					float z = b.transform.position.z;
-					if (hit.collider is object && z >= bestZ) continue;
-					bestZ = z;
-				}
-				else
-				{
-					float t0 = 0, t1 = distance;
-					for (int i = 0; i < 2 && t0 <= t1; i++)
-					{
-						float o = i == 0 ? origin.x - ctr.x : origin.y - ctr.y, d = i == 0 ? direction.x : direction.y, e = i == 0 ? h.x : h.y;
-						if (Mathf.Abs(d) < 1e-9f) { if (o < -e || o > e) t0 = float.PositiveInfinity; continue; }
-						float a = (-e - o) / d, z = (e - o) / d;
-						if (a > z) (a, z) = (z, a);
-						t0 = Mathf.Max(t0, a); t1 = Mathf.Min(t1, z);
-					}
-					if (t0 > t1 || t0 >= best) continue;
-					t = best = t0;
-				}
+				if (Mathf.Abs(origin.x - ctr.x) > h.x || Mathf.Abs(origin.y - ctr.y) > h.y) continue;
+				float z = b.transform.position.z;
+				if (hit.collider is object && z >= bestZ) continue;
+				bestZ = z;
 				hit.collider = b;
-				hit.distance = t;
-				hit.point = origin + direction * t;
 			}
 			return hit;
 		}

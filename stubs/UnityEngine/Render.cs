@@ -72,7 +72,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material[] sharedMaterials = new Material[0];
 		[NonSerialized] bool ownMaterials;
 		public Material sharedMaterial
@@ -124,32 +123,26 @@ namespace UnityEngine
 					if (ps != this && ps.IsAlive(false)) return true;
 			return false;
 		}
-		public void Play() { startedAt = Engine.now; }
-		public void Stop() { startedAt = double.MinValue; }
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, playOnAwake;
-		public float volume = 1f, pitch = 1f;
+		public bool loop;
+		public float pitch = 1f;
 		public bool isPlaying { get; private set; }
 		static string Name(AudioClip c) { return c == null ? "(no clip)" : c.name; }
 		public void Play() { isPlaying = true; EngineHost.Print("[sound] play " + Name(clip) + (loop ? " (loop)" : "")); }
 		public void Pause() { if (isPlaying) EngineHost.Print("[sound] pause " + Name(clip)); isPlaying = false; }
 		public void Stop() { if (isPlaying) EngineHost.Print("[sound] stop " + Name(clip)); isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { EngineHost.Print("[sound] effect " + Name(c)); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 	}
 
 	// The bridge to the Java side of an Android app. Here it reaches the phone-app stand-in (stubs/Phone).
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public AndroidJavaObject() { }
-		public AndroidJavaObject(string className, params object[] args) { }
 		public virtual void Call(string methodName, params object[] args) { }
-		public virtual T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
