@@ -73,7 +73,7 @@ namespace UnityEngine
 			transform = new Transform();
 			transform.go = this;
 			comps.Add(transform);
-			if (register) Engine.Register(this);
+			if (register) Engine.all.Add(this);
 		}
 
 		public bool activeSelf { get { return selfActive; } }
@@ -203,10 +203,9 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal string name;
 		internal IEnumerator it;
-		internal int kind;   // 0 next frame, 1 until a time, 2 next fixed step, 3 until another coroutine ends
+		internal int kind;   // 0 next frame, 1 until a time, 2 next fixed step
 		internal double due;
 		internal long frame;
-		internal Coroutine inner;
 		internal bool done;
 	}
 
@@ -325,7 +324,7 @@ namespace UnityEngine
 	{
 		public static float time { get { return (float)Engine.now; } }
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime { get { return Engine.Step; } set { } }
+		public static float fixedDeltaTime { get { return Engine.Step; } }
 		public static float timeScale { get; set; } = 1f;
 	}
 
@@ -358,9 +357,9 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		internal static Dictionary<string, object> values = new Dictionary<string, object>();
+		internal static Dictionary<string, int> values = new Dictionary<string, int>();
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
+		public static int GetInt(string key, int defaultValue) { int v; return values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void DeleteAll() { values.Clear(); }
 	}
@@ -439,7 +438,7 @@ namespace UnityEngine
 	{
 		public static Action<string> Output = Console.WriteLine;
 		public static void Print(string line) { if (Output != null) Output(line); }
-		public static string SceneName { get; private set; }
+		public static string SceneName { get; internal set; }
 
 		public static void RegisterScene(string name, Action build) { Engine.scenes[name] = build; }
 		public static void Build(Action build)
@@ -512,7 +511,6 @@ namespace UnityEngine
 		{
 			Engine.messages.Add(new[] { objectName, method, message });
 		}
-		internal static void SetScene(string name) { SceneName = name; }
 	}
 
 	internal static class Engine
@@ -532,8 +530,6 @@ namespace UnityEngine
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
 		public class Invocation { public MonoBehaviour owner; public string name; public double due; public float repeat; }
-
-		public static void Register(GameObject go) { all.Add(go); }
 
 		public static void Attach(GameObject go, Component c)
 		{
@@ -613,8 +609,6 @@ namespace UnityEngine
 			r.frame = frame;
 			if (y is WaitForSeconds w) { r.kind = 1; r.due = now + w.seconds; }
 			else if (y is WaitForFixedUpdate) r.kind = 2;
-			else if (y is Coroutine inner) { r.kind = 3; r.inner = inner; }
-			else if (y is IEnumerator nested) { r.kind = 3; r.inner = StartRoutine(r.owner, nested, null); }
 			else r.kind = 0;
 		}
 		static void Resume(int kind)
@@ -624,11 +618,9 @@ namespace UnityEngine
 				if (r.done || r.kind != kind) continue;
 				if (kind == 0 && r.frame >= frame) continue;
 				if (kind == 1 && r.due > now + 1e-6) continue;
-				if (kind == 3 && !r.inner.done) continue;
 				Advance(r);
 			}
 			routines.RemoveAll(r => r.done);
-			foreach (Coroutine r in routines.ToArray()) if (r.kind == 3 && r.inner.done) Advance(r);
 		}
 
 		static bool Runs(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy; }
@@ -687,7 +679,7 @@ namespace UnityEngine
 			nextScene = null;
 			foreach (GameObject go in all.ToArray()) if (go.transform.parent == null && !go.keep) DestroyNow(go);
 			behaviours.RemoveAll(mb => mb.destroyed);
-			EngineHost.SetScene(name);
+			EngineHost.SceneName = name;
 			EngineHost.Print("[scene] " + name);
 			Action build;
 			if (scenes.TryGetValue(name, out build)) EngineHost.Build(build);
