@@ -317,7 +317,15 @@ namespace UnityEngine
 				return parentT == null ? m : parentT.localToWorldMatrix * m;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+		// The inverse mapping as a matrix: its columns are where the world axes and origin land locally.
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				Vector3 o = InverseTransformPoint(Vector3.zero), x = InverseTransformPoint(Vector3.right) - o, y = InverseTransformPoint(Vector3.up) - o, z = InverseTransformPoint(Vector3.forward) - o;
+				return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = o.x, m13 = o.y, m23 = o.z, m33 = 1 };
+			}
+		}
 	}
 
 	public static class Time

@@ -1,9 +1,7 @@
 // A plain stand-in for the Unity engine's math types, written for this project.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 using M = System.MathF;
 
 namespace UnityEngine
@@ -150,10 +148,6 @@ namespace UnityEngine
 	public struct Matrix4x4
 	{
 		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-		// Fields in row order (sequential layout): element (r, c) is field r * 4 + c.
-		[UnscopedRef] ref float At(int r, int c) => ref (uint)r < 4 && (uint)c < 4 ? ref Unsafe.Add(ref m00, r * 4 + c) : ref Fail();
-		static ref float Fail() => throw new IndexOutOfRangeException();
-		public float this[int r, int c] { get => At(r, c); set => At(r, c) = value; }
 		public static Matrix4x4 TRS(Vector3 t, Quaternion q, Vector3 s)
 		{
 			q.Rows(out var a, out var b, out var c);
@@ -174,29 +168,6 @@ namespace UnityEngine
 			m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w, m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
 			m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		// Gauss-Jordan; a singular matrix gives zero.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				var a = new double[4, 8];
-				for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1; }
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-					if (Math.Abs(a[p, c]) < 1e-12) return new Matrix4x4();
-					for (int k = 0; k < 8; k++) (a[c, k], a[p, k]) = (a[p, k], a[c, k]);
-					double d = a[c, c];
-					for (int k = 0; k < 8; k++) a[c, k] /= d;
-					for (int r = 0; r < 4; r++)
-						if (r != c && a[r, c] != 0) { double f = a[r, c]; for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k]; }
-				}
-				var m = new Matrix4x4();
-				for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
-				return m;
-			}
-		}
 	}
 
 	public static class Mathf
