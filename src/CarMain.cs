@@ -70,8 +70,8 @@ public class CarMain : UnityEngine.MonoBehaviour {
     }
     public void readUserInput() {
         bool overSpeed = false;
-        // Above maxSpeed + 10 the car is forced to full brake. Between maxSpeed and maxSpeed + 10
-        // only the motor is cut, so it coasts. Below maxSpeed, normal input runs.
+        // Input is read at every speed. Above maxSpeed + 10 the car is forced to full brake. Between
+        // maxSpeed and maxSpeed + 10 only the motor is cut, so it coasts.
         if (CarSpeedKm > m_Car.maxSpeed + 10f) {
             overSpeed = true;
         } else {
@@ -82,9 +82,11 @@ public class CarMain : UnityEngine.MonoBehaviour {
             if (CarSpeedKm < m_Car.maxSpeed) {
                 GetInput();
             } else {
+                GetInput();
                 m_Car.motorInput = 0f;
             }
         } else {
+            GetInput();
             m_Car.motorInput = 0f;
             m_Car.brakeInput = 1f;
         }

@@ -84,6 +84,12 @@ public class RaceTests : RacePlay
 		Car.rigidbody.velocity = Car.transform.forward * 185 / 3.6f;
 		Do("wait 0.02");
 		Assert.True(Car.motorInput == 0 && Car.brakeInput == 0);
+		// steering and the brake still answer at top speed
+		Do("touch Left", "touch Brake", "wait 0.02");
+		Car.rigidbody.velocity = Car.transform.forward * 185 / 3.6f;
+		Do("wait 0.02");
+		Assert.True(Car.steerInput < 0 && Car.motorInput == 0 && Car.brakeInput == 1);
+		Do("release Left", "release Brake");
 		Car.rigidbody.velocity = Car.transform.forward * 195 / 3.6f;
 		Do("wait 0.02");
 		Assert.True(Car.motorInput == 0 && Car.brakeInput == 1);
