@@ -419,7 +419,7 @@ public class PlayerController : MonoBehaviour {
 			rightside = hit.rigidbody;
 			
 			// rightside here holds the left rear hit; the names are reused per side.
-			if(leftside == rightside && left1dis > 0)
+			if(leftside == rightside && leftside != null && left1dis > 0)
 			{
 				if(left1dis > hit.distance)
 				{
@@ -459,7 +459,7 @@ public class PlayerController : MonoBehaviour {
 		{
 			rightside = hit.rigidbody;
 			
-			if(leftside == rightside && right1dis > 0)
+			if(leftside == rightside && leftside != null && right1dis > 0)
 			{
 				if(right1dis > hit.distance)
 				{

@@ -7,7 +7,7 @@ public class PassTests : Play
 	const string UI = "UI Root/CameraForUI/";
 
 	// A pool car parked beside the player car, dx to its right, moving forward at v m/s.
-	static void Put(float dx, float v = 0)
+	internal static void Put(float dx, float v = 0)
 	{
 		Transform me = Manager.carMain.m_Car.transform;
 		AIDriverController ai = Find("AiCars").GetComponentsInChildren<AIDriverController>(true).First(a => !a.gameObject.activeSelf);
@@ -67,6 +67,25 @@ public class PassTests : Play
 		Put(3.5f);
 		Do("wait 0.04");
 		Assert.Equal(0, pc.gameScore);
+	}
+}
+
+public class WallTests : Play
+{
+	[Fact]
+	public void WallAlongsideScoresNothingAndTheOtherSideStillScores()
+	{
+		Scene("Game");
+		Do("wait 3", "touch Throttle", "wait 1");
+		// a static object with no rigidbody along the left
+		GameObject wall = new GameObject("wall");
+		wall.AddComponent<BoxCollider>();
+		wall.layer = Assets.CarLayer;
+		wall.transform.position = Manager.carMain.m_Car.transform.position + new Vector3(-3.5f, 0, 0);
+		wall.transform.localScale = new Vector3(1, 4, 40);
+		PassTests.Put(3.5f);
+		Do("wait 0.02");
+		Assert.Equal(32, Manager.carMain.playerController.gameScore);
 	}
 }
 
