@@ -389,6 +389,7 @@ public class PlayerController : MonoBehaviour {
 				Vector3 localImpactVelocity = transform.InverseTransformDirection(impactVelocity);
 				CurrentHP -= localImpactVelocity.magnitude;
 				if(CurrentHP < 0) CurrentHP = 0;
+				hpBar.fillAmount = CurrentHP / UserMaxHP;
 				if (CurrentHP < impactToOnFire)
 					showFireEffect();
 			}
