@@ -78,6 +78,8 @@ public class Result : MonoBehaviour {
 		
 		if(earnedGold > 0)
 		{
+			GameManager.Instance().GoldCount += earnedGold;
+			PlayerPrefs.SetInt("GoldCount", GameManager.Instance().GoldCount);
 			StartCoroutine(IncreaseGold());
 		}
 	}
@@ -88,12 +90,8 @@ public class Result : MonoBehaviour {
 		gold.SetNum(earnedGold);
 		yield return new WaitForSeconds(1.0f);
 		
-		// Total gold is added and saved only after the two delays, so leaving the screen earlier
-		// loses it.
-		GameManager.Instance().GoldCount += earnedGold;
+		// The gold was added and saved in Start; the total only counts up here.
 		totalgold.SetNum(GameManager.Instance().GoldCount);
-		
-		PlayerPrefs.SetInt("GoldCount", GameManager.Instance().GoldCount);
 	}
 	
 	IEnumerator DoStar()

@@ -76,7 +76,7 @@ public class ResultTests : Play
 		Assert.NotNull(Find(R + "high"));
 		Do("wait 1");
 		Assert.Equal("180", Text(R + "gold"));
-		Assert.Equal(0, Manager.GoldCount);
+		Assert.Equal("0", Text(R + "totalgold"));
 		Do("wait 1");
 		Assert.Equal(180, Manager.GoldCount);
 		Assert.Equal(180, PlayerPrefs.GetInt("GoldCount"));
@@ -101,6 +101,17 @@ public class ResultTests : Play
 		Assert.DoesNotContain(Printed, l => l.StartsWith("[phone] achieve") || l.StartsWith("[phone] highScore"));
 		Assert.Null(Find(R + "high"));
 		Assert.Equal(high, PlayerPrefs.GetInt("highScore_1"));
+	}
+
+	[Fact]
+	public void GoldIsKeptWhenLeavingAtOnce()
+	{
+		End(0, 1000);
+		int gold = (int)(int.Parse(Text(R + "score")) * 0.06f);
+		Assert.True(gold > 0);
+		Do("click Garage", "wait 0.1");
+		Assert.Equal(gold, Manager.GoldCount);
+		Assert.Equal(gold, PlayerPrefs.GetInt("GoldCount"));
 	}
 
 	[Theory]
