@@ -73,7 +73,8 @@ public class UpdateCarInfo : MonoBehaviour
         yield return new WaitForSeconds(0.02f);
         distance.text = string.Format("{0}m", ((int)carMain.m_Car.movedDistance).ToString("#,##0"));
 
-		carMain.playerController.CurrentFuel -= carSound.engineRPM * 0.00002f;
+		if(carSound != null)
+			carMain.playerController.CurrentFuel -= carSound.engineRPM * 0.00002f;
 		if(carMain.playerController.gameObject.activeInHierarchy)
 		{
 			if(carMain.playerController.CurrentFuel >= 0)
