@@ -6,6 +6,7 @@ public class FakeCarShadow : MonoBehaviour {
 	public float carLength;
 	public LayerMask layerMask;
 	MeshFilter meshFilter;
+	Mesh mesh;
 	Color[] colors = new Color[4];
 	Vector3[] verts = new Vector3[4];
 	int maxDistance = 8;// max plane/wheel distance to floor for shadow
@@ -27,7 +28,7 @@ public class FakeCarShadow : MonoBehaviour {
 			verts[i] = new Vector3();
 		}
 		
-		Mesh mesh = new Mesh();
+		mesh = new Mesh();
 		mesh.name = "shadow";
 		mesh.vertices = new Vector3[] {new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, 0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(-0.5f, -0.5f, 0)};
 		mesh.triangles = new int[] {0, 1, 2, 2, 3, 0};
@@ -39,6 +40,10 @@ public class FakeCarShadow : MonoBehaviour {
 		
 		meshFilter = GetComponent<MeshFilter>();
 		meshFilter.mesh = mesh;
+	}
+	
+	void OnDestroy () {
+		Destroy(mesh);
 	}
 	
 	void OnEnable () {

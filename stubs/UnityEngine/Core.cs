@@ -700,7 +700,8 @@ namespace UnityEngine
 			GameObject go = obj as GameObject;
 			if (go == null)
 			{
-				Component c = (Component)obj;
+				Component c = obj as Component;
+				if (c == null) { obj.destroyed = true; return; }
 				if (c is MonoBehaviour mb) { Deactivate(mb, true); Call(mb, "OnDestroy", null); }
 				c.destroyed = true;
 				c.OnDetached();
