@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PassTests : Play
+public class PassTests : RacePlay
 {
 	const string UI = "UI Root/CameraForUI/";
 
@@ -22,9 +22,9 @@ public class PassTests : Play
 	[Fact]
 	public void CloseOvertakeScoresShowsLabelAndRefuels()
 	{
-		Scene("Game");
+		Race();
 		PlayerController pc = Manager.carMain.playerController;
-		Do("wait 3", "touch Throttle", "wait 1");
+		Do("touch Throttle", "wait 1");
 		pc.CurrentFuel = 50;
 		// 3.5 to the left: its side 2.5 from our middle, 2^(int)(8 - 2.5) = 32
 		Put(-3.5f);
@@ -56,9 +56,9 @@ public class PassTests : Play
 	[Fact]
 	public void NoScoreWhenSlowerOrNearlyStopped()
 	{
-		Scene("Game");
+		Race();
 		PlayerController pc = Manager.carMain.playerController;
-		Do("wait 3", "touch Throttle", "wait 1");
+		Do("touch Throttle", "wait 1");
 		Put(-3.5f, 20);
 		Do("wait 0.1", "release Throttle", "touch Brake", "wait 1", "release Brake");
 		// 1 m/s, 4 km/h: under the 5 km/h the side check needs
@@ -70,13 +70,13 @@ public class PassTests : Play
 	}
 }
 
-public class WallTests : Play
+public class WallTests : RacePlay
 {
 	[Fact]
 	public void WallAlongsideScoresNothingAndTheOtherSideStillScores()
 	{
-		Scene("Game");
-		Do("wait 3", "touch Throttle", "wait 1");
+		Race();
+		Do("touch Throttle", "wait 1");
 		// a static object with no rigidbody along the left
 		GameObject wall = new GameObject("wall");
 		wall.AddComponent<BoxCollider>();
@@ -89,12 +89,12 @@ public class WallTests : Play
 	}
 }
 
-public class DashTests : Play
+public class DashTests : RacePlay
 {
 	const string D = "UI Root/CameraForUI/Info/DashBoard/";
 
 	static float Z(string n) { return Find(D + n).transform.eulerAngles.z; }
-	static bool On(string n) { return Find(D + n) != null; }
+	new static bool On(string n) { return Find(D + n) != null; }
 
 	[Fact]
 	public void DashboardFollowsTheCar()
@@ -132,10 +132,10 @@ public class DashTests : Play
 	[Fact]
 	public void LowTankBlinksAndEmptyTankEndsRace()
 	{
-		Scene("Game");
+		Race();
 		CarMain cm = Manager.carMain;
 		GameObject icon = Find(D + "fuelIcon");
-		Do("wait 3", "touch Throttle", "wait 1");
+		Do("touch Throttle", "wait 1");
 		cm.playerController.CurrentFuel = 19;
 		Do("wait 0.04");
 		Assert.False(icon.activeSelf);

@@ -2,16 +2,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PauseTests : Play
+public class PauseTests : RacePlay
 {
 	const string UI = "UI Root/CameraForUI/";
 
 	[Fact]
 	public void PauseFreezesRaceAndItsMenuWorks()
 	{
-		Scene("Game");
+		Race();
 		CarControl car = Manager.carMain.m_Car;
-		Do("wait 3", "touch Throttle", "wait 0.5", "click Pause");
+		Do("touch Throttle", "wait 0.5", "click Pause");
 		float d = car.movedDistance;
 		Do("wait 1");
 		Assert.Equal(d, car.movedDistance);
@@ -38,7 +38,7 @@ public class PauseTests : Play
 	}
 }
 
-public class ResultTests : Play
+public class ResultTests : RacePlay
 {
 	const string R = "UI Root/CameraForUI/Result/";
 
@@ -57,9 +57,9 @@ public class ResultTests : Play
 	[Fact]
 	public void ResultShowsTheRunSavesHighScoreAndCountsGold()
 	{
-		Scene("Game");
+		Race();
 		PlayerController pc = Manager.carMain.playerController;
-		Do("wait 3", "touch Throttle", "wait 3");
+		Do("touch Throttle", "wait 3");
 		pc.CurrentFuel = 0;
 		pc.gameScore = 1500;
 		Do("wait 1.6");
