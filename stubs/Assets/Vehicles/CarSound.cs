@@ -9,9 +9,11 @@ public class CarSound : MonoBehaviour {
 	public int gears = 6;
 	public float idleRPM = 800f, shiftRPM = 3000f, maxRPM = 6000f;
 	CarControl car;
+	PlayerController player;
 
 	void Awake () {
 		car = GetComponent<CarControl>();
+		player = GetComponent<PlayerController>();
 		if (engineAudio == null)
 			engineAudio = gameObject.AddComponent<AudioSource>();
 		engineAudio.loop = true;
@@ -35,7 +37,6 @@ public class CarSound : MonoBehaviour {
 		engineAudio.pitch = 0.5f + engineRPM / maxRPM;
 		// Only the player's car is heard: while it has fuel and the race is neither paused nor over
 		// (the game stops it on pause, on an empty tank and at the end).
-		PlayerController player = GetComponent<PlayerController>();
 		if (player != null && !engineAudio.isPlaying && Time.timeScale > 0f && player.CurrentFuel > 0f && !(car.carMain != null && car.carMain.IsRaceFinished))
 			engineAudio.Play();
 	}
