@@ -62,7 +62,7 @@ public static class Program
 			}
 			Input.SetTouches(fingers.Values.ToArray());
 		}
-		catch (Exception e) { EngineHost.Print("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim()); }
+		catch (Exception e) { EngineHost.Report(e); }
 	}
 
 	// Every active object in creation order, with its path from its root.

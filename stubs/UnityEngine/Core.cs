@@ -446,6 +446,11 @@ namespace UnityEngine
 	{
 		public static Action<string> Output = Console.WriteLine;
 		public static void Print(string line) { if (Output != null) Output(line); }
+		// As in Unity, a script's exception is logged and the frame goes on.
+		public static void Report(Exception e)
+		{
+			Print("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
+		}
 		public static string SceneName { get; internal set; }
 
 		public static void RegisterScene(string name, Action build) { Engine.scenes[name] = build; }
@@ -564,12 +569,7 @@ namespace UnityEngine
 			MethodInfo m = Find(c.GetType(), name, arg != null);
 			if (m == null) return null;
 			try { return m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-			catch (TargetInvocationException e) { Report(e.InnerException); return null; }
-		}
-		// As in Unity, a script's exception is logged and the frame goes on.
-		static void Report(Exception e)
-		{
-			EngineHost.Print("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
+			catch (TargetInvocationException e) { EngineHost.Report(e.InnerException); return null; }
 		}
 
 		public static void Activate(Component c)
@@ -611,7 +611,7 @@ namespace UnityEngine
 			if (r.done) return;
 			bool more = false;
 			try { more = r.owner && r.it.MoveNext(); }
-			catch (Exception e) { Report(e); }
+			catch (Exception e) { EngineHost.Report(e); }
 			if (!more) { r.done = true; return; }
 			object y = r.it.Current;
 			r.frame = frame;
