@@ -38,13 +38,9 @@ public class MapScene : MonoBehaviour {
 		case "Map2":
 		case "Map3":
 			int map = obj.name[3] - '0';
+			// A locked map (its lock shown since Start) starts nothing.
 			if(!IsOpen(map))
-			{
-				// A locked map keeps showing its lock and starts nothing.
-				if(map < locks.Length && locks[map] != null)
-					locks[map].SetActive(true);
 				break;
-			}
 			GameManager.Instance().mapType = map;
 			loading.NextScene = "Game";
 			loading.gameObject.SetActive(true);
