@@ -15,42 +15,41 @@ public class TouchButton : MonoBehaviour
 	private void Start()
 	{
 		Input.multiTouchEnabled = true;
-		ButtonTexture = (transform.GetComponent(typeof(SpriteRenderer)) as SpriteRenderer);
+		ButtonTexture = GetComponent<SpriteRenderer>();
 		ChangeAlpha(ButtonTexture, IsPressed: false);
 	}
 
 	private void LateUpdate()
 	{
-		RaycastHit hitInfo = default(RaycastHit);
 		// While any 3D collider lies behind this button along -z, the frame is skipped and
 		// IsPressed keeps its last value.
-		if (Physics.Raycast(base.transform.position, Vector3.back, out hitInfo))
+		if (Physics.Raycast(transform.position, Vector3.back))
 		{
 			return;
 		}
-		bool flag = false;
+		bool touched = false;
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			// Only a touch whose 2D hit is this object's own collider counts.
 			RaycastHit2D raycastHit2D = Physics2D.Raycast(CameraForUI.ScreenToWorldPoint(Convert3DPos(Input.GetTouch(i).position)), Vector2.zero);
-			if ((bool)raycastHit2D.collider && raycastHit2D.transform.gameObject == base.gameObject)
+			if (raycastHit2D.collider && raycastHit2D.transform.gameObject == gameObject)
 			{
-				flag = true;
+				touched = true;
 				break;
 			}
 		}
 		// Alpha is rewritten only when the pressed state changes.
-		if (IsPressed != flag)
+		if (IsPressed != touched)
 		{
-			IsPressed = flag;
+			IsPressed = touched;
 			ChangeAlpha(ButtonTexture, IsPressed);
 		}
 	}
 
-	private Vector3 Convert3DPos(Vector2 go)
+	private Vector3 Convert3DPos(Vector2 screenPosition)
 	{
-		Vector3 result = go;
-		result.z = base.transform.position.z;
+		Vector3 result = screenPosition;
+		result.z = transform.position.z;
 		return result;
 	}
 

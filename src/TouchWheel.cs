@@ -32,16 +32,15 @@ public class TouchWheel : MonoBehaviour
 
 	private void Start()
 	{
-		WheelTexture = (transform.GetComponent(typeof(SpriteRenderer)) as SpriteRenderer);
+		WheelTexture = GetComponent<SpriteRenderer>();
 		ChangeAlpha(IsPressed: false);
 	}
 
 	private void LateUpdate()
 	{
-		RaycastHit hitInfo = default(RaycastHit);
 		// While a 3D collider lies behind the wheel, the whole frame is skipped, including the
 		// return to centre.
-		if (Physics.Raycast(base.transform.position, Vector3.back, out hitInfo))
+		if (Physics.Raycast(transform.position, Vector3.back))
 		{
 			return;
 		}
@@ -54,50 +53,50 @@ public class TouchWheel : MonoBehaviour
 		{
 			AlphaValue = 0f;
 		}
-		bool flag = false;
-		Vector3 right = Vector3.zero;
+		bool touched = false;
+		Vector3 touchPoint = Vector3.zero;
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			RaycastHit2D raycastHit2D = Physics2D.Raycast(CameraForUI.ScreenToWorldPoint(Convert3DPos(Input.GetTouch(i).position)), Vector2.zero);
-			if ((bool)raycastHit2D.collider && raycastHit2D.transform.gameObject == base.gameObject)
+			if (raycastHit2D.collider && raycastHit2D.transform.gameObject == gameObject)
 			{
-				right = CameraForUI.ScreenToWorldPoint(Convert3DPos(Input.GetTouch(i).position));
-				flag = true;
+				touchPoint = CameraForUI.ScreenToWorldPoint(Convert3DPos(Input.GetTouch(i).position));
+				touched = true;
 				break;
 			}
 		}
-		if (wheelPressed != flag)
+		if (wheelPressed != touched)
 		{
 			// A new press resets the reference angle to the touch, so grabbing doesn't jump the
 			// wheel.
-			if (flag)
+			if (touched)
 			{
-				newAngle = Angle2D(base.transform.position, right);
+				newAngle = Angle2D(transform.position, touchPoint);
 				previousAngle = newAngle;
 			}
-			ChangeAlpha(flag);
+			ChangeAlpha(touched);
 		}
 		else if (wheelPressed)
 		{
-			newAngle = Angle2D(base.transform.position, right);
-			float num = newAngle - previousAngle;
+			newAngle = Angle2D(transform.position, touchPoint);
+			float delta = newAngle - previousAngle;
 			// Wraps the delta across the ±180 seam: 170 to -175 gives -345, corrected to +15.
-			if (num > 180f)
+			if (delta > 180f)
 			{
-				num -= 360f;
+				delta -= 360f;
 			}
-			else if (num < -180f)
+			else if (delta < -180f)
 			{
-				num += 360f;
+				delta += 360f;
 			}
-			CurrentAngle += num;
+			CurrentAngle += delta;
 			if (CurrentAngle > MaxAngle)
 			{
 				CurrentAngle = MaxAngle;
 			}
-			if (CurrentAngle < 0f - MaxAngle)
+			if (CurrentAngle < -MaxAngle)
 			{
-				CurrentAngle = 0f - MaxAngle;
+				CurrentAngle = -MaxAngle;
 			}
 			previousAngle = newAngle;
 		}
@@ -137,21 +136,21 @@ public class TouchWheel : MonoBehaviour
 			CurrentInt = 0;
 		}
 		// CurrentAngle grows clockwise while Euler z turns counterclockwise, hence the negation.
-		base.transform.rotation = Quaternion.Euler(0f, 0f, 0f - CurrentAngle);
+		transform.rotation = Quaternion.Euler(0f, 0f, -CurrentAngle);
 	}
 
-	public Vector2 Convert2DPos(Vector3 go)
+	public Vector2 Convert2DPos(Vector3 position)
 	{
-		Vector2 one = Vector2.one;
-		one.x = go.x;
-		one.y = go.y;
-		return one;
+		Vector2 result = Vector2.one;
+		result.x = position.x;
+		result.y = position.y;
+		return result;
 	}
 
-	private Vector3 Convert3DPos(Vector2 go)
+	private Vector3 Convert3DPos(Vector2 screenPosition)
 	{
-		Vector3 result = go;
-		result.z = base.transform.position.z;
+		Vector3 result = screenPosition;
+		result.z = transform.position.z;
 		return result;
 	}
 
@@ -161,14 +160,14 @@ public class TouchWheel : MonoBehaviour
 	/// </summary>
 	public float Angle2D(Vector3 from, Vector3 to)
 	{
-		Vector2 vector = Direction2D(from, to);
-		float num = (0f - Mathf.Atan2(vector.y, vector.x)) * 57.29578f;
-		num += 90f;
-		if (num >= 180f && num <= 270f)
+		Vector2 direction = Direction2D(from, to);
+		float angle = -Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+		angle += 90f;
+		if (angle >= 180f && angle <= 270f)
 		{
-			num -= 360f;
+			angle -= 360f;
 		}
-		return num;
+		return angle;
 	}
 
 	public Vector2 Direction2D(Vector3 from, Vector3 to)
