@@ -1,4 +1,7 @@
-public class CarMain : UnityEngine.MonoBehaviour {
+using UnityEngine;
+using System.Collections;
+
+public class CarMain : MonoBehaviour {
     public SplinePathWaypoints splinePathWaypoints;
     public TouchWheel _TouchWheel;
     public TouchButton _Throttle;
@@ -8,15 +11,15 @@ public class CarMain : UnityEngine.MonoBehaviour {
     public Skidmarks m_skidmarks;
     public CarControl m_Car;
     public PlayerController playerController;
-    public UnityEngine.GameObject carExplosion;
-    public UnityEngine.GameObject carFire;
-    public UnityEngine.GameObject carPlusScore;
-    public UnityEngine.GameObject carSparks;
-    public UnityEngine.GameObject outoffuel;
-    public UnityEngine.GameObject Red;
-    public UnityEngine.GameObject Yellow;
-    public UnityEngine.GameObject Green;
-    public UnityEngine.GameObject result;
+    public GameObject carExplosion;
+    public GameObject carFire;
+    public GameObject carPlusScore;
+    public GameObject carSparks;
+    public GameObject outoffuel;
+    public GameObject Red;
+    public GameObject Yellow;
+    public GameObject Green;
+    public GameObject result;
     public bool IsRaceStarted;
     public bool IsRaceFinished;
     public float startTime;
@@ -26,28 +29,26 @@ public class CarMain : UnityEngine.MonoBehaviour {
     private bool m_brakeRelease;
     public bool reverseRequiresStop = true;
     private int countdown_timer = 2;
-    public CarMain() {
-    }
     private static float GEARSPEEDMIN = 0.2f;
     private void Awake() {
         GameManager.Instance().ToMobileNative("AD", "hide");
         GameManager.Instance().carMain = this;
         upDateContolType();
-        base.StartCoroutine("CountDownForGameStart");
+        StartCoroutine("CountDownForGameStart");
     }
     private void Start() {
         playerController = m_Car.GetComponent<PlayerController>();
     }
     private void Update() {
         // m/s to km/h, e.g. 50 m/s becomes 180.
-        CarSpeedKm = UnityEngine.Mathf.Round(m_Car.rigidbody.velocity.magnitude * 3.6f);
+        CarSpeedKm = Mathf.Round(m_Car.rigidbody.velocity.magnitude * 3.6f);
         speedPercent = CarSpeedKm / 300f;
         // 150 km/h gives 0.5. A stopped car still reports 0.1.
-        speedPercent = UnityEngine.Mathf.Clamp(speedPercent, 0.1f, 1f);
+        speedPercent = Mathf.Clamp(speedPercent, 0.1f, 1f);
         readUserInput();
     }
     public void upDateContolType() {
-        UnityEngine.Vector3 brakePosition = _Brake.transform.localPosition;
+        Vector3 brakePosition = _Brake.transform.localPosition;
         // 1 is tilt, 0 is left/right buttons, and any other value shows the wheel. Only tilt moves
         // the brake button to the other side.
         if (GameManager.Instance().controlType == 1) {
@@ -91,28 +92,28 @@ public class CarMain : UnityEngine.MonoBehaviour {
             m_Car.brakeInput = 1f;
         }
     }
-    private System.Collections.IEnumerator CountDownForGameStart() {
+    private IEnumerator CountDownForGameStart() {
         Red.SetActive(true);
-        yield return new UnityEngine.WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
         countdown_timer--;
         Yellow.SetActive(true);
         GameManager.Instance().Effect_sound("Sounds/bt_gamestart");
-        yield return new UnityEngine.WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
         countdown_timer--;
         Green.SetActive(true);
-        yield return new UnityEngine.WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
         countdown_timer--;
         Green.SetActive(false);
         Yellow.SetActive(false);
         Red.SetActive(false);
         // playerController is set in Start, which has run before the first one-second wait ends.
         playerController.hpBar.transform.gameObject.SetActive(true);
-        base.CancelInvoke("CountDownForGameStart");
+        CancelInvoke("CountDownForGameStart");
         IsRaceStarted = true;
-        startTime = UnityEngine.Time.time;
+        startTime = Time.time;
     }
     public void gameOver() {
-        endTime = UnityEngine.Time.time;
+        endTime = Time.time;
         IsRaceFinished = true;
         GameManager.Instance().ToMobileNative("AD", "show");
         result.SetActive(true);
@@ -135,7 +136,7 @@ public class CarMain : UnityEngine.MonoBehaviour {
                 }
             } else if (GameManager.Instance().controlType == 1) {
                 // Tilt is scaled, e.g. acceleration.x of 0.5 gives steer 0.3.
-                steer = UnityEngine.Input.acceleration.x * 0.6f;
+                steer = Input.acceleration.x * 0.6f;
             }
             // Brake wins when both buttons are held.
             if (_Brake.IsPressed) {
@@ -152,13 +153,13 @@ public class CarMain : UnityEngine.MonoBehaviour {
                 if (m_Car.getSteerR() > 0f) {
                     steer = -1f;
                 } else {
-                    steer = m_Car.steerInput - UnityEngine.Time.deltaTime * 1f;
+                    steer = m_Car.steerInput - Time.deltaTime * 1f;
                 }
             } else if (steer > 0f) {
                 if (m_Car.getSteerL() < 0f) {
                     steer = 1f;
                 } else {
-                    steer = m_Car.steerInput + UnityEngine.Time.deltaTime * 1f;
+                    steer = m_Car.steerInput + Time.deltaTime * 1f;
                 }
             }
         } else if (GameManager.Instance().controlType == 1) {
@@ -170,9 +171,9 @@ public class CarMain : UnityEngine.MonoBehaviour {
                 steer = 1f;
             }
         }
-        steer = UnityEngine.Mathf.Clamp(steer, -1f, 1f);
-        float forwardSpeed = UnityEngine.Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.forward);
-        float sidewaysSpeed = UnityEngine.Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.right);
+        steer = Mathf.Clamp(steer, -1f, 1f);
+        float forwardSpeed = Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.forward);
+        float sidewaysSpeed = Vector3.Dot(m_Car.rigidbody.velocity, m_Car.transform.right);
         float angularSpeed = m_Car.rigidbody.angularVelocity.magnitude;
         float forwardSpeedSqr = forwardSpeed * forwardSpeed;
         // Squared in place so it compares against GEARSPEEDMIN the same way as forwardSpeedSqr.
@@ -261,9 +262,9 @@ public class CarMain : UnityEngine.MonoBehaviour {
     /// (3,0,4) becomes 5 forward.
     /// </summary>
     private void makeStraight() {
-        UnityEngine.Vector3 velocity = m_Car.transform.rigidbody.velocity;
-        m_Car.transform.rigidbody.velocity = UnityEngine.Vector3.zero;
-        m_Car.transform.rigidbody.angularVelocity = UnityEngine.Vector3.zero;
-        m_Car.transform.rigidbody.AddForce(m_Car.transform.forward * velocity.magnitude, UnityEngine.ForceMode.VelocityChange);
+        Vector3 velocity = m_Car.transform.rigidbody.velocity;
+        m_Car.transform.rigidbody.velocity = Vector3.zero;
+        m_Car.transform.rigidbody.angularVelocity = Vector3.zero;
+        m_Car.transform.rigidbody.AddForce(m_Car.transform.forward * velocity.magnitude, ForceMode.VelocityChange);
     }
 }
