@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 using Holoville.HOTween;
 
 public class ShopScene : MonoBehaviour {
@@ -249,7 +248,7 @@ public class ShopScene : MonoBehaviour {
 		
 		int level = PlayerPrefs.GetInt("Car"+ carType + "Damage", 0);
 		
-		float demage = (float)_val1*Mathf.Pow(1.03f, level);
+		float demage = _val1*Mathf.Pow(1.03f, level);
 
 		// Both bars are reset to empty before tweening so every refresh animates from zero.
 		UISprite _sprite = carStatus.transform.Find("Child/Damage/HP/MG").GetComponent<UISprite>();
@@ -268,14 +267,14 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Power", 0);
 		
-		float _power = (float)_val2*Mathf.Pow(1.01f, level) - 7;
+		float _power = _val2*Mathf.Pow(1.01f, level) - 7;
 		 
 		_sprite = carStatus.transform.Find("Child/Power/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
 		_sprite2 = carStatus.transform.Find("Child/Power/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		_sprite1_value = (float)(_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
+		_sprite1_value = (_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _power/max_power;
 		HOTween.To(_sprite, _time, parms);
@@ -284,16 +283,16 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Speed", 0);
 		
-		float _speed = (float)_val3*Mathf.Pow(1.01f, level) - 100;
+		float _speed = _val3*Mathf.Pow(1.01f, level) - 100;
 		 
 		_sprite = carStatus.transform.Find("Child/Speed/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
 		_sprite2 = carStatus.transform.Find("Child/Speed/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		_sprite1_value = (float)(_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
+		_sprite1_value = (_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
-		_sprite1_value = (float)_speed/max_speed;
+		_sprite1_value = _speed/max_speed;
 		HOTween.To(_sprite, _time, parms);
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		HOTween.To(_sprite2, _time, parms.Delay(0.2f));
@@ -303,7 +302,7 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Fuel", 0);
 		
-		float _fuel = (float)_val4*Mathf.Pow(1.03f, level);
+		float _fuel = _val4*Mathf.Pow(1.03f, level);
 		
 		_sprite = carStatus.transform.Find("Child/Fuel/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
@@ -430,11 +429,11 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Power", 0);
 		
-		float _power = (float)_val2*Mathf.Pow(1.01f, level) - 7;
+		float _power = _val2*Mathf.Pow(1.01f, level) - 7;
 		_sprite1 = upgrade.transform.Find("Child/Power/HP/MG").GetComponent<UISprite>();
 		_sprite2 = upgrade.transform.Find("Child/Power/HP/FG").GetComponent<UISprite>();
 		
-		_sprite1_value = (float)(_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
+		_sprite1_value = (_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _power/max_power;
 		HOTween.To(_sprite1, _time, parms.Delay(_delay));
@@ -458,13 +457,13 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Speed", 0);
 		
-		float _speed = (float)_val3*Mathf.Pow(1.01f, level) - 100;
+		float _speed = _val3*Mathf.Pow(1.01f, level) - 100;
 		_sprite1 = upgrade.transform.Find("Child/Speed/HP/MG").GetComponent<UISprite>();
 		_sprite2 = upgrade.transform.Find("Child/Speed/HP/FG").GetComponent<UISprite>();
 		
-		_sprite1_value = (float)(_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
+		_sprite1_value = (_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
-		_sprite1_value = (float)_speed/max_speed;
+		_sprite1_value = _speed/max_speed;
 		HOTween.To(_sprite1, _time, parms.Delay(_delay));
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		HOTween.To(_sprite2, _time, parms.Delay(_delay + 0.2f));
@@ -621,8 +620,6 @@ public class ShopScene : MonoBehaviour {
 		InApp.SetActive(true);
 	}
 	
-	
-	private static Dictionary<string, int> bk;
 	
 	/// <summary>
 	/// The parent object's name is a one-based product number; PID is indexed from zero.
