@@ -187,59 +187,59 @@ public class ShopScene : MonoBehaviour {
 		
 		float max_fuel = 150f*Mathf.Pow(1.03f,20);
 		
-		float _val1 = 0;
-		float _val2 = 0;
-		float _val3 = 0;
-		float _val4 = 0;
+		float _defaultHP = 0;
+		float _defaultPower = 0;
+		float _defaultSpeed = 0;
+		float _defaultFuel = 0;
 
 		switch(carType)
 		{
 			case 1:
 			{
-				_val1 = 100f;
-				_val2 = 8.5f;
-				_val3 = 180f;
-				_val4 = 100f;
+				_defaultHP = 100f;
+				_defaultPower = 8.5f;
+				_defaultSpeed = 180f;
+				_defaultFuel = 100f;
 			}
 			break;
 			case 2:
 			{
-				_val1 = 120f;
-				_val2 = 9f;
-				_val3 = 200f;
-				_val4 = 110f;
+				_defaultHP = 120f;
+				_defaultPower = 9f;
+				_defaultSpeed = 200f;
+				_defaultFuel = 110f;
 			}
 			break;
 			case 3:
 			{
-				_val1 = 140f;
-				_val2 = 9.5f;
-				_val3 = 220f;
-				_val4 = 120f;
+				_defaultHP = 140f;
+				_defaultPower = 9.5f;
+				_defaultSpeed = 220f;
+				_defaultFuel = 120f;
 			}
 			break;
 			case 4:
 			{
-				_val1 = 160f;
-				_val2 = 10f;
-				_val3 = 240f;
-				_val4 = 130f;
+				_defaultHP = 160f;
+				_defaultPower = 10f;
+				_defaultSpeed = 240f;
+				_defaultFuel = 130f;
 			}
 			break;
 			case 5:
 			{
-				_val1 = 180f;
-				_val2 = 10.5f;
-				_val3 = 260f;
-				_val4 = 140f;
+				_defaultHP = 180f;
+				_defaultPower = 10.5f;
+				_defaultSpeed = 260f;
+				_defaultFuel = 140f;
 			}
 			break;
 			case 6:
 			{
-				_val1 = 200f;
-				_val2 = 11f;
-				_val3 = 280f;
-				_val4 = 150f;
+				_defaultHP = 200f;
+				_defaultPower = 11f;
+				_defaultSpeed = 280f;
+				_defaultFuel = 150f;
 				}
 			break;
 		}
@@ -248,7 +248,7 @@ public class ShopScene : MonoBehaviour {
 		
 		int level = PlayerPrefs.GetInt("Car"+ carType + "Damage", 0);
 		
-		float demage = _val1*Mathf.Pow(1.03f, level);
+		float demage = _defaultHP*Mathf.Pow(1.03f, level);
 
 		// Both bars are reset to empty before tweening so every refresh animates from zero.
 		UISprite _sprite = carStatus.transform.Find("Child/Damage/HP/MG").GetComponent<UISprite>();
@@ -256,7 +256,7 @@ public class ShopScene : MonoBehaviour {
 		UISprite _sprite2 = carStatus.transform.Find("Child/Damage/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		float _sprite1_value = _val1*Mathf.Pow(1.03f, 20)/max_demage;
+		float _sprite1_value = _defaultHP*Mathf.Pow(1.03f, 20)/max_demage;
 		TweenParms parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		
 		_sprite1_value = demage/max_demage;
@@ -267,14 +267,14 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Power", 0);
 		
-		float _power = _val2*Mathf.Pow(1.01f, level) - 7;
+		float _power = _defaultPower*Mathf.Pow(1.01f, level) - 7;
 		 
 		_sprite = carStatus.transform.Find("Child/Power/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
 		_sprite2 = carStatus.transform.Find("Child/Power/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		_sprite1_value = (_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
+		_sprite1_value = (_defaultPower*Mathf.Pow(1.01f, 20) - 7)/max_power;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _power/max_power;
 		HOTween.To(_sprite, _time, parms);
@@ -283,14 +283,14 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Speed", 0);
 		
-		float _speed = _val3*Mathf.Pow(1.01f, level) - 100;
+		float _speed = _defaultSpeed*Mathf.Pow(1.01f, level) - 100;
 		 
 		_sprite = carStatus.transform.Find("Child/Speed/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
 		_sprite2 = carStatus.transform.Find("Child/Speed/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		_sprite1_value = (_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
+		_sprite1_value = (_defaultSpeed*Mathf.Pow(1.01f, 20) - 100)/max_speed;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _speed/max_speed;
 		HOTween.To(_sprite, _time, parms);
@@ -302,14 +302,14 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Fuel", 0);
 		
-		float _fuel = _val4*Mathf.Pow(1.03f, level);
+		float _fuel = _defaultFuel*Mathf.Pow(1.03f, level);
 		
 		_sprite = carStatus.transform.Find("Child/Fuel/HP/MG").GetComponent<UISprite>();
 		_sprite.fillAmount = 0.0f;
 		_sprite2 = carStatus.transform.Find("Child/Fuel/HP/FG").GetComponent<UISprite>();
 		_sprite2.fillAmount = 0.0f;
 		
-		_sprite1_value = _val4*Mathf.Pow(1.03f, 20)/max_fuel;
+		_sprite1_value = _defaultFuel*Mathf.Pow(1.03f, 20)/max_fuel;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		
 		_sprite1_value = _fuel/max_fuel;
@@ -333,59 +333,59 @@ public class ShopScene : MonoBehaviour {
 		
 		float max_fuel = 150f*Mathf.Pow(1.03f,20);
 		
-		float _val1 = 0;
-		float _val2 = 0;
-		float _val3 = 0;
-		float _val4 = 0;
+		float _defaultHP = 0;
+		float _defaultPower = 0;
+		float _defaultSpeed = 0;
+		float _defaultFuel = 0;
 		
 		switch(carType)
 		{
 			case 1:
 			{
-				_val1 = 100f;
-				_val2 = 8.5f;
-				_val3 = 180f;
-				_val4 = 100f;
+				_defaultHP = 100f;
+				_defaultPower = 8.5f;
+				_defaultSpeed = 180f;
+				_defaultFuel = 100f;
 			}
 			break;
 			case 2:
 			{
-				_val1 = 120f;
-				_val2 = 9f;
-				_val3 = 200f;
-				_val4 = 110f;
+				_defaultHP = 120f;
+				_defaultPower = 9f;
+				_defaultSpeed = 200f;
+				_defaultFuel = 110f;
 			}
 			break;
 			case 3:
 			{
-				_val1 = 140f;
-				_val2 = 9.5f;
-				_val3 = 220f;
-				_val4 = 120f;
+				_defaultHP = 140f;
+				_defaultPower = 9.5f;
+				_defaultSpeed = 220f;
+				_defaultFuel = 120f;
 			}
 			break;
 			case 4:
 			{
-				_val1 = 160f;
-				_val2 = 10f;
-				_val3 = 240f;
-				_val4 = 130f;
+				_defaultHP = 160f;
+				_defaultPower = 10f;
+				_defaultSpeed = 240f;
+				_defaultFuel = 130f;
 			}
 			break;
 			case 5:
 			{
-				_val1 = 180f;
-				_val2 = 10.5f;
-				_val3 = 260f;
-				_val4 = 140f;
+				_defaultHP = 180f;
+				_defaultPower = 10.5f;
+				_defaultSpeed = 260f;
+				_defaultFuel = 140f;
 			}
 			break;
 			case 6:
 			{
-				_val1 = 200f;
-				_val2 = 11f;
-				_val3 = 280f;
-				_val4 = 150f;
+				_defaultHP = 200f;
+				_defaultPower = 11f;
+				_defaultSpeed = 280f;
+				_defaultFuel = 150f;
 				}
 			break;
 		}
@@ -395,11 +395,11 @@ public class ShopScene : MonoBehaviour {
 		float _delay = 0.1f;
 
 		int level = PlayerPrefs.GetInt("Car"+ carType + "Damage", 0);
-		float demage = _val1*Mathf.Pow(1.03f, level);
+		float demage = _defaultHP*Mathf.Pow(1.03f, level);
 		UISprite _sprite1 = upgrade.transform.Find("Child/Damage/HP/MG").GetComponent<UISprite>();
 		UISprite _sprite2 = upgrade.transform.Find("Child/Damage/HP/FG").GetComponent<UISprite>();
 		
-		float _sprite1_value = _val1*Mathf.Pow(1.03f, 20)/max_demage;
+		float _sprite1_value = _defaultHP*Mathf.Pow(1.03f, 20)/max_demage;
 		TweenParms parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		
 		_sprite1_value = demage/max_demage;
@@ -429,11 +429,11 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Power", 0);
 		
-		float _power = _val2*Mathf.Pow(1.01f, level) - 7;
+		float _power = _defaultPower*Mathf.Pow(1.01f, level) - 7;
 		_sprite1 = upgrade.transform.Find("Child/Power/HP/MG").GetComponent<UISprite>();
 		_sprite2 = upgrade.transform.Find("Child/Power/HP/FG").GetComponent<UISprite>();
 		
-		_sprite1_value = (_val2*Mathf.Pow(1.01f, 20) - 7)/max_power;
+		_sprite1_value = (_defaultPower*Mathf.Pow(1.01f, 20) - 7)/max_power;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _power/max_power;
 		HOTween.To(_sprite1, _time, parms.Delay(_delay));
@@ -457,11 +457,11 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Speed", 0);
 		
-		float _speed = _val3*Mathf.Pow(1.01f, level) - 100;
+		float _speed = _defaultSpeed*Mathf.Pow(1.01f, level) - 100;
 		_sprite1 = upgrade.transform.Find("Child/Speed/HP/MG").GetComponent<UISprite>();
 		_sprite2 = upgrade.transform.Find("Child/Speed/HP/FG").GetComponent<UISprite>();
 		
-		_sprite1_value = (_val3*Mathf.Pow(1.01f, 20) - 100)/max_speed;
+		_sprite1_value = (_defaultSpeed*Mathf.Pow(1.01f, 20) - 100)/max_speed;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);		
 		_sprite1_value = _speed/max_speed;
 		HOTween.To(_sprite1, _time, parms.Delay(_delay));
@@ -483,11 +483,11 @@ public class ShopScene : MonoBehaviour {
 		
 		level = PlayerPrefs.GetInt("Car"+ carType + "Fuel", 0);
 		
-		float _fuel = _val4*Mathf.Pow(1.03f, level);
+		float _fuel = _defaultFuel*Mathf.Pow(1.03f, level);
 		_sprite1 = upgrade.transform.Find("Child/Fuel/HP/MG").GetComponent<UISprite>();
 		_sprite2 = upgrade.transform.Find("Child/Fuel/HP/FG").GetComponent<UISprite>();
 		
-		_sprite1_value = _val4*Mathf.Pow(1.03f, 20)/max_fuel;
+		_sprite1_value = _defaultFuel*Mathf.Pow(1.03f, 20)/max_fuel;
 		parms = new TweenParms().Prop("fillAmount", _sprite1_value);
 		
 		_sprite1_value = _fuel/max_fuel;
