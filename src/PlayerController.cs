@@ -402,8 +402,8 @@ public class PlayerController : MonoBehaviour {
 #region left
 		RaycastHit hit;
 
-		Rigidbody leftside = null;
-		Rigidbody rightside = null;
+		Rigidbody frontBody = null;
+		Rigidbody rearBody = null;
 		
 		float left1dis = 1000f;
 		
@@ -411,16 +411,15 @@ public class PlayerController : MonoBehaviour {
 		// alongside, and we are faster than it.
 		if(Physics.Linecast(FrontSideGO, leftFrontSideEndGO, out hit, visibleLayers))
 		{
-			leftside = hit.rigidbody;
+			frontBody = hit.rigidbody;
 			left1dis = hit.distance;
 		}
 		
 		if(Physics.Linecast(RearSideGO, leftRearSideEndGO, out hit, visibleLayers))
 		{
-			rightside = hit.rigidbody;
+			rearBody = hit.rigidbody;
 			
-			// rightside here holds the left rear hit; the names are reused per side.
-			if(leftside == rightside && leftside != null && left1dis > 0)
+			if(frontBody == rearBody && frontBody != null && left1dis > 0)
 			{
 				if(left1dis > hit.distance)
 				{
@@ -436,12 +435,12 @@ public class PlayerController : MonoBehaviour {
 		}
 		
 		// Clears the flag only once both left rays are clear, so one pass scores once.
-		if(leftside == null && rightside == null && left1dis == 1000f)  {
+		if(frontBody == null && rearBody == null && left1dis == 1000f)  {
 			leftsensored = false;
 		}
 		
-		rightside = null;
-		leftside = null;
+		rearBody = null;
+		frontBody = null;
 
 #endregion left
 	
@@ -452,15 +451,15 @@ public class PlayerController : MonoBehaviour {
 		
 		if(Physics.Linecast(FrontSideGO, rightFrontSideEndGO, out hit, visibleLayers))
 		{
-			leftside = hit.rigidbody;
+			frontBody = hit.rigidbody;
 			right1dis = hit.distance;
 		}
 		
 		if(Physics.Linecast(RearSideGO, rightRearSideEndGO, out hit, visibleLayers))
 		{
-			rightside = hit.rigidbody;
+			rearBody = hit.rigidbody;
 			
-			if(leftside == rightside && leftside != null && right1dis > 0)
+			if(frontBody == rearBody && frontBody != null && right1dis > 0)
 			{
 				if(right1dis > hit.distance)
 				{
@@ -475,7 +474,7 @@ public class PlayerController : MonoBehaviour {
 			}
 		}
 		
-		if(leftside == null && rightside == null &&right1dis == 1000f) {
+		if(frontBody == null && rearBody == null &&right1dis == 1000f) {
 			rightsensored = false;
 		}
 	
@@ -487,9 +486,8 @@ public class PlayerController : MonoBehaviour {
 	{
 		// Closer passes score exponentially: distance 5.5 with oASideDistance 8 gives 2^2 = 4; 0.5
 		// gives 2^7 = 128.
-		int val = (int)(oASideDistance - distance);
-		double temp = System.Math.Pow(2, val);
-		return (int)temp;
+		int exponent = (int)(oASideDistance - distance);
+		return (int)System.Math.Pow(2, exponent);
 	}
 	
 	void raiseScore(bool left, int score)
