@@ -33,13 +33,13 @@ public class Result : MonoBehaviour {
 		// Converts m/s to km/h.
 		speed.text = (int)( avgSpeed * 3.6f ) + " km/h";
 		
-		int temp = PlayerPrefs.GetInt("highScore_" + GameManager.Instance().mapType, 0);
+		int highScore = PlayerPrefs.GetInt("highScore_" + GameManager.Instance().mapType, 0);
 		// Distance times squared average speed, scaled down, plus double the pass points; for
 		// example 3000 m at 30 m/s gives 270, plus 2 * 100 = 470.
-		int val = (int)(GameManager.Instance().carMain.m_Car.movedDistance * avgSpeed * avgSpeed * 0.0001f + GameManager.Instance().carMain.playerController.gameScore * 2.0f);
-		score.text = val.ToString();
+		int newScore = (int)(GameManager.Instance().carMain.m_Car.movedDistance * avgSpeed * avgSpeed * 0.0001f + GameManager.Instance().carMain.playerController.gameScore * 2.0f);
+		score.text = newScore.ToString();
 		// Gold is 6% of the score, truncated.
-		earnedGold = (int)(val * 0.06f);
+		earnedGold = (int)(newScore * 0.06f);
 		
 		// Maps other than 0..3 have no reachable threshold, so they never unlock.
 		float distanceMax = float.MaxValue;
@@ -68,10 +68,10 @@ public class Result : MonoBehaviour {
 			PlayerPrefs.SetInt("mapPurchase", GameManager.Instance().mapPurchase);
 		}
 		
-		if(val > temp)
+		if(newScore > highScore)
 		{
-			PlayerPrefs.SetInt("highScore_" + GameManager.Instance().mapType, val);	
-			GameManager.Instance().ToMobileNative("highScore_" + GameManager.Instance().mapType, val.ToString());
+			PlayerPrefs.SetInt("highScore_" + GameManager.Instance().mapType, newScore);	
+			GameManager.Instance().ToMobileNative("highScore_" + GameManager.Instance().mapType, newScore.ToString());
 			
 			StartCoroutine(DoStar());
 		}
