@@ -418,18 +418,18 @@ public class TileMagager : MonoBehaviour
 		}
         else
         {
-            string[] temp = backgroundPart.LastOrDefault().name.Split('&');
-            string[] temp2 = temp[1].Split('_');
+            string[] lastTileName = backgroundPart.LastOrDefault().name.Split('&');
+            string[] lastTileNumber = lastTileName[1].Split('_');
 
-            string[] temp3 = tileName[0].Split('_');
+            string[] tileWords = tileName[0].Split('_');
             Vector3 pos = backgroundPart.LastOrDefault().position;
             
             // The second "_" word of the prefab name decides the kind: "base" keeps the heading,
             // while "left" and "right" turn it by 90 degrees.
-            switch(temp3[1])
+            switch(tileWords[1])
             {
                 case "base":
-                    switch(temp2[1])
+                    switch(lastTileNumber[1])
                     {
                         // An exit of 0 means the next tile goes one tileSize further along +z; 3
                         // means +x, 6 means -z and 9 means -x, with a matching yaw.
@@ -463,7 +463,7 @@ public class TileMagager : MonoBehaviour
                 break;
 
                 case "left":
-                    switch(temp2[1])
+                    switch(lastTileNumber[1])
                     {
                         case "0" :
                         goTile.name = tileName[0] + "&6_9";
@@ -495,7 +495,7 @@ public class TileMagager : MonoBehaviour
                 break;
 
                 case "right":
-                    switch(temp2[1])
+                    switch(lastTileNumber[1])
                     {
                         case "0" :
                         goTile.name = tileName[0] + "&6_3";
