@@ -116,7 +116,7 @@ public class UpdateCarInfo : MonoBehaviour
             gear.text = carSound.currentGear > 0 ? carSound.currentGear.ToString() : carSound.currentGear < 0 ? "R" : "N";
             // The needle starts at -52.6 degrees and turns 0.045 degrees per RPM, so 4000 RPM
             // gives -232.6 degrees.
-            rpm_needle.transform.rotation = Quaternion.Euler(0.0f, 0.0f, -rpmInitAngle - (carSound.engineRPM * rpmAngleFactor) * 1.0f);
+            rpm_needle.transform.rotation = Quaternion.Euler(0.0f, 0.0f, -rpmInitAngle - carSound.engineRPM * rpmAngleFactor);
         }
 
         km.text = ((int)carMain.CarSpeedKm).ToString();
