@@ -122,9 +122,9 @@ public class FakeCarShadow : MonoBehaviour {
 
 			if(!hitGround)
 			{
-				Vector3 tV = Vector3.zero;
-				tV.y = -maxDistance;
-				groundPos = raycastIni+tV;
+				Vector3 maxDrop = Vector3.zero;
+				maxDrop.y = -maxDistance;
+				groundPos = raycastIni+maxDrop;
 				alpha = 0;
 			}
 			// Pushes each vertex 2 units outward, divided by x scale to stay in local units.
