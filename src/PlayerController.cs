@@ -360,17 +360,17 @@ public class PlayerController : MonoBehaviour {
 			
 			for (int i = 0; i < col.contacts.Length; i++) {
 				ContactPoint myContact = col.contacts[i];
-				Collider thisColliderA = myContact.thisCollider;
-				Collider thisColliderB = myContact.otherCollider;
+				Collider carCollider = myContact.thisCollider;
+				Collider otherCollider = myContact.otherCollider;
 
-				// Swaps the pair so thisColliderA is always the car's own collider.
-				if (thisColliderA == null || thisColliderA.attachedRigidbody != rigidbody) {
-					thisColliderA = myContact.otherCollider;
-					thisColliderB = myContact.thisCollider;
+				// Swaps the pair so carCollider is always the car's own collider.
+				if (carCollider == null || carCollider.attachedRigidbody != rigidbody) {
+					carCollider = myContact.otherCollider;
+					otherCollider = myContact.thisCollider;
 				}
 				
 				// Wheel contacts are ground contact, not crashes.
-				if (thisColliderA.GetType() == typeof(WheelCollider) || thisColliderB.GetType() == typeof(WheelCollider))
+				if (carCollider.GetType() == typeof(WheelCollider) || otherCollider.GetType() == typeof(WheelCollider))
 					continue;
 				
 				if (col.relativeVelocity.sqrMagnitude > impactV) {
