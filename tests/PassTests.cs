@@ -9,8 +9,8 @@ public class PassTests : RacePlay
 	// A pool car parked beside the player car, dx to its right, moving forward at v m/s.
 	internal static void Put(float dx, float v = 0)
 	{
-		Transform me = Manager.carMain.m_Car.transform;
-		AIDriverController ai = Find("AiCars").GetComponentsInChildren<AIDriverController>(true).First(a => !a.gameObject.activeSelf);
+		Transform me = Car.transform;
+		AIDriverController ai = Ai(true).First(a => !a.gameObject.activeSelf);
 		ai.gameObject.SetActive(true);
 		ai.enabled = false;
 		ai.transform.position = me.position + new Vector3(dx, 0, 0);
@@ -23,7 +23,7 @@ public class PassTests : RacePlay
 	public void CloseOvertakeScoresShowsLabelAndRefuels()
 	{
 		Race();
-		PlayerController pc = Manager.carMain.playerController;
+		PlayerController pc = M.playerController;
 		Do("touch Throttle", "wait 1");
 		pc.CurrentFuel = 50;
 		// 3.5 to the left: its side 2.5 from our middle, 2^(int)(8 - 2.5) = 32
@@ -57,12 +57,12 @@ public class PassTests : RacePlay
 	public void NoScoreWhenSlowerOrNearlyStopped()
 	{
 		Race();
-		PlayerController pc = Manager.carMain.playerController;
+		PlayerController pc = M.playerController;
 		Do("touch Throttle", "wait 1");
 		Put(-3.5f, 20);
 		Do("wait 0.1", "release Throttle", "touch Brake", "wait 1", "release Brake");
 		// 1 m/s, 4 km/h: under the 5 km/h the side check needs
-		Manager.carMain.m_Car.rigidbody.velocity = Manager.carMain.m_Car.transform.forward;
+		Car.rigidbody.velocity = Car.transform.forward;
 		Do("wait 0.04");
 		Put(3.5f);
 		Do("wait 0.04");
@@ -81,11 +81,11 @@ public class WallTests : RacePlay
 		GameObject wall = new GameObject("wall");
 		wall.AddComponent<BoxCollider>();
 		wall.layer = Assets.CarLayer;
-		wall.transform.position = Manager.carMain.m_Car.transform.position + new Vector3(-3.5f, 0, 0);
+		wall.transform.position = Car.transform.position + new Vector3(-3.5f, 0, 0);
 		wall.transform.localScale = new Vector3(1, 4, 40);
 		PassTests.Put(3.5f);
 		Do("wait 0.02");
-		Assert.Equal(32, Manager.carMain.playerController.gameScore);
+		Assert.Equal(32, M.playerController.gameScore);
 	}
 }
 
@@ -100,10 +100,9 @@ public class DashTests : RacePlay
 	public void DashboardFollowsTheCar()
 	{
 		Scene("Game");
-		CarControl car = Manager.carMain.m_Car;
 		UI2DSprite gauge = Find(D + "fuel").GetComponent<UI2DSprite>();
 		Do("wait 2");
-		Manager.carMain.playerController.CurrentFuel = 100;
+		M.playerController.CurrentFuel = 100;
 		// idle 800 rpm: 0.016 a frame; the rpm needle at -52.6 - 800 * 0.045
 		Do("wait 1");
 		Assert.Equal(0.992f, gauge.fillAmount, 4);
@@ -116,11 +115,11 @@ public class DashTests : RacePlay
 		Assert.Equal(349.5f, Z("kmh_needle"), 2);
 		Assert.Equal(163.67f, Z("rpm_needle"), 1);
 		Assert.True(On("TCS") && !On("ABS") && !On("ESP"));
-		car.movedDistance = 1500;
+		Car.movedDistance = 1500;
 		Do("wait 0.02");
 		Assert.Equal("1,500m", Text("UI Root/CameraForUI/Info/upInfo/distance"));
 		Assert.Equal(0f, Find("UI Root/CameraForUI/Info/upInfo/mark").transform.localPosition.x, 1);
-		car.movedDistance = 4000;
+		Car.movedDistance = 4000;
 		Do("wait 0.02");
 		Assert.Equal(149f, Find("UI Root/CameraForUI/Info/upInfo/mark").transform.localPosition.x);
 		Do("wait 1", "release Throttle", "touch Brake", "wait 0.1");
@@ -133,7 +132,7 @@ public class DashTests : RacePlay
 	public void LowTankBlinksAndEmptyTankEndsRace()
 	{
 		Race();
-		CarMain cm = Manager.carMain;
+		CarMain cm = M;
 		GameObject icon = Find(D + "fuelIcon");
 		Do("touch Throttle", "wait 1");
 		cm.playerController.CurrentFuel = 19;

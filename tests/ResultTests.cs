@@ -10,11 +10,10 @@ public class PauseTests : RacePlay
 	public void PauseFreezesRaceAndItsMenuWorks()
 	{
 		Race();
-		CarControl car = Manager.carMain.m_Car;
 		Do("touch Throttle", "wait 0.5", "click Pause");
-		float d = car.movedDistance;
+		float d = Car.movedDistance;
 		Do("wait 1");
-		Assert.Equal(d, car.movedDistance);
+		Assert.Equal(d, Car.movedDistance);
 		Assert.True(Manager.gamePause);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Contains("[sound] pause Sounds/bgm/bgm_play1", Printed);
@@ -25,7 +24,7 @@ public class PauseTests : RacePlay
 		Do("click Close", "click resume", "wait 0.1", "foreground");
 		Assert.Null(Find(UI + "PausePanel"));
 		Assert.False(Manager.gamePause);
-		Assert.True(car.movedDistance > d);
+		Assert.True(Car.movedDistance > d);
 		Assert.True(Manager.BgAudio.isPlaying);
 		Do("background");
 		Assert.NotNull(Find(UI + "PausePanel"));
@@ -48,8 +47,8 @@ public class ResultTests : RacePlay
 		Manager.mapType = map;
 		Scene("Game");
 		Do("wait 0.1");
-		Manager.carMain.playerController.CurrentFuel = 0;
-		Manager.carMain.m_Car.movedDistance = d;
+		M.playerController.CurrentFuel = 0;
+		Car.movedDistance = d;
 		Do("wait 4.5");
 		Assert.NotNull(Find("UI Root/CameraForUI/Result"));
 	}
@@ -58,7 +57,7 @@ public class ResultTests : RacePlay
 	public void ResultShowsTheRunSavesHighScoreAndCountsGold()
 	{
 		Race();
-		PlayerController pc = Manager.carMain.playerController;
+		PlayerController pc = M.playerController;
 		Do("touch Throttle", "wait 3");
 		pc.CurrentFuel = 0;
 		pc.gameScore = 1500;
